@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class Tutorial : ScriptableObject
+{
+    public TutorialManager.TutorialType tType;
+    public string text;
+}
