@@ -48,15 +48,23 @@ public class WaveTests : Play
     }
 
     [Fact]
-    public void WaveComesOnTheNearestOffscreenRoad()
+    public void WaveComesOnTheNearestOffscreenRoadOneEnemyASecond()
     {
         Begin("Downtown");
-        Run("wait 21");
+        // Sections from x -40 to 40 are on screen, the one at x 60 is a tunnel, and at x 45 the
+        // monster is within 10 of the one at x 50
+        Game.GetActivePlayers()[0].transform.position = new Vector3(45f, 0f, 0f);
+        Run("wait 20.5");
         EnemyVehicle tank = Object.FindObjectsOfType<EnemyVehicle>()[0];
-        Transform road = tank.target.parent;
-        // The sections at x 40 are on screen, the one at x 60 is a tunnel
-        Assert.Equal(new Vector3(50f, 0f, 0f), new Vector3(Math.Abs(road.position.x), road.position.y, road.position.z));
-        Assert.Equal(0f, Array.Find(Object.FindObjectsOfType<Transform>(), t => t.gameObject.name == "Soldier(Clone)").position.y);
+        Assert.Equal(new Vector3(-50f, 0f, 0f), tank.target.parent.position);
+        Assert.Null(Soldier());
+        Run("wait 1");
+        Assert.Equal(0f, Soldier().position.y);
+    }
+
+    private static Transform Soldier()
+    {
+        return Array.Find(Object.FindObjectsOfType<Transform>(), t => t.gameObject.name == "Soldier(Clone)");
     }
 
     [Fact]
@@ -108,7 +116,7 @@ public class WaveTests : Play
         Enter();
         Run("wait 20");
         Transform camera = GameplayCamera.Instance.transform;
-        Vector3 soldier = Array.Find(Object.FindObjectsOfType<Transform>(), t => t.gameObject.name == "Soldier(Clone)").position;
+        Vector3 soldier = Soldier().position;
         Vector3 expected = new Vector3(camera.position.x, 0f, camera.position.z) - camera.forward * 5f;
         Assert.InRange(Vector3.Distance(soldier, new Vector3(expected.x, 0f, expected.z)), 0f, 1f);
     }
