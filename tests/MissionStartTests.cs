@@ -22,6 +22,7 @@ public class MissionStartTests : Play
         Assert.Contains("progressFill: 0.00", screen);
         Assert.Equal(Vector3.one, MonsterManager.Instance.activeMonster.transform.localScale);
         Assert.Equal("DowntownTheme", MusicManager.Instance.musicSource.clip.name);
+        Assert.True(MusicManager.Instance.musicSource.isPlaying);
 
         Assert.DoesNotContain("tutorialPanel", Run("UIEnter"));
         Assert.Contains(TutorialManager.TutorialType.Destruction, SaveManager.Instance.completedTutorials);

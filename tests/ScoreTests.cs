@@ -92,8 +92,9 @@ public class ScoreTests : Play
         Assert.Contains("result: TITAN EXPIRED", Run("MouseClick"));
 
         Begin("Downtown");
-        Run("ScorePoints 10000");
+        Run("ScorePoints 20000");
         Assert.Contains("result: MISSION COMPLETE", Run("PlayerExpired"));
+        Assert.Contains(Mission.MissionID.Downtown, SaveManager.Instance.masteredMissions);
 
         Begin("Downtown");
         Assert.Contains("result: MISSION CANCELLED", Run("ManualGameOver"));

@@ -41,9 +41,10 @@ public class WaveTests : Play
     }
 
     [Fact]
-    public void SurvivalClockCompletesTheMission()
+    public void SurvivalSendsAWaveAtOnceAndItsClockCompletesTheMission()
     {
         Begin("Arena");
+        Assert.Single(Object.FindObjectsOfType<EnemyVehicle>());
         Assert.Contains("MISSION SUCCESS!", Run("wait 60"));
     }
 
