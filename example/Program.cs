@@ -176,8 +176,12 @@ public static class Program
     public static string Run(string line)
     {
         string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-        MethodInfo method = words.Length > 0 ? typeof(GameplayManager).GetMethod(words[0]) : null;
-        if (words.Length > 0 && words[0] == "wait")
+        if (words.Length == 0)
+        {
+            return Screen();
+        }
+        MethodInfo method = typeof(GameplayManager).GetMethod(words[0]);
+        if (words[0] == "wait")
         {
             float seconds = float.Parse(words[1], CultureInfo.InvariantCulture);
             for (float t = 0; t < seconds; t += frameLength)
@@ -190,7 +194,7 @@ public static class Program
             object[] arguments = method.GetParameters().Select((p, i) => Argument(p.ParameterType, words[i + 1])).ToArray();
             method.Invoke(GameplayManager.Instance, arguments);
         }
-        else if (words.Length > 0)
+        else
         {
             ReInput.players.GetPlayer(0).Press(words[0]);
             Time.RunFrame(frameLength);
@@ -239,7 +243,8 @@ public static class Program
         mission.targetScore = targetScore;
         mission.masteryScore = 20000;
         mission.bonusScores = new int[] { 15000, 30000 };
-        mission.tokenRatio = masteryUpgradeReward == null ? 0 : 1000;
+        // Only Tutorial and Custom missions earn no tokens
+        mission.tokenRatio = type == Mission.MissionType.Tutorial || type == Mission.MissionType.Custom ? 0 : 1000;
         mission.escalations = waves.Select(w => new Mission.Escalation { enemyWave = w }).ToArray();
         mission.missionMusic = Clip(id + "Theme");
         mission.masteryUpgradeReward = masteryUpgradeReward;
