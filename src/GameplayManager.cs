@@ -938,7 +938,7 @@ public class GameplayManager : MonoBehaviour {
             
             // Set the enemy target to a random node on the spawnpoint road
             EnemyVehicle ev = newEnemy.GetComponent<EnemyVehicle>();
-            if (ev != null)
+            if (ev != null && spawnRoad != null)
             {
                 ev.target = spawnRoad.GetRandomNode().transform;
                 // Vehicles turn to face their road node, which replaces the camera heading.

@@ -112,10 +112,12 @@ public class WaveTests : Play
     {
         Program.Start(new[] { "Training" });
         EnemyWave wave = ScriptableObject.CreateInstance<EnemyWave>();
-        wave.enemies = new[] { new GameObject("Soldier") };
+        GameObject tank = new GameObject("Tank");
+        tank.AddComponent<EnemyVehicle>();
+        wave.enemies = new[] { tank, new GameObject("Soldier") };
         MissionManager.Instance.GetCurrentMission().escalations = new[] { new Mission.Escalation { enemyWave = wave } };
         Enter();
-        Run("wait 20");
+        Run("wait 21");
         Transform camera = GameplayCamera.Instance.transform;
         Vector3 soldier = Soldier().position;
         Vector3 expected = new Vector3(camera.position.x, 0f, camera.position.z) - camera.forward * 5f;
