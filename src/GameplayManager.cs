@@ -147,7 +147,7 @@ public class GameplayManager : MonoBehaviour {
             return null;
         }
 
-        GameObject newMarker = Instantiate(uiCompassPrefab) as GameObject;
+        GameObject newMarker = Instantiate(uiCompassPrefab);
         // parent is assigned directly, so local position, rotation and scale are reset to sit at
         // the HUD origin.
         newMarker.transform.parent = HUD.transform;
@@ -861,7 +861,7 @@ public class GameplayManager : MonoBehaviour {
         AudioManager.Instance.PlayOneoffSound(escalation.enemyWave.introSound, 0.5f, 1f);
 
         // Find the camera direction
-        Vector3 camDir = (GameplayCamera.Instance.GetCamera().transform.forward);
+        Vector3 camDir = GameplayCamera.Instance.GetCamera().transform.forward;
         // Flattened so enemies face along the ground; assigning transform.forward normalizes it.
         camDir.y = 0;
 
@@ -1002,11 +1002,11 @@ public class GameplayManager : MonoBehaviour {
         if (MissionManager.Instance.IsBonusMission())
         {
             int bonus = mission.bonusScores[MissionManager.Instance.bonusMissionTier];
-            progressFill.fillAmount = (float)currentScore / (float)bonus;
+            progressFill.fillAmount = (float)currentScore / bonus;
         }
         else
         {
-            progressFill.fillAmount = (float)currentScore / (float)mission.targetScore;
+            progressFill.fillAmount = (float)currentScore / mission.targetScore;
         }
 
         activeFreshScore += newPoints;
@@ -1023,7 +1023,7 @@ public class GameplayManager : MonoBehaviour {
             int earnedTokens = currentScore / mission.tokenRatio;
             tokenRewardDisplay.text = earnedTokens.ToString();
 
-            float tokenFill = (float)(currentScore % mission.tokenRatio) / (float)mission.tokenRatio;
+            float tokenFill = (float)(currentScore % mission.tokenRatio) / mission.tokenRatio;
             tokenProgressFill.fillAmount = tokenFill;
         }
     }
