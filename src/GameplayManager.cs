@@ -502,8 +502,7 @@ public class GameplayManager : MonoBehaviour {
         {
             if (MissionManager.Instance.IsBonusMission())
             {
-                int tier = MissionManager.Instance.bonusMissionTier;
-                objectiveDisplay.text = "BONUS: CAUSE $" + mission.bonusScores[tier].ToString("N0") + " IN DAMAGE";
+                objectiveDisplay.text = "BONUS: CAUSE $" + mission.bonusScores[MissionManager.Instance.bonusMissionTier].ToString("N0") + " IN DAMAGE";
             }
             else
             {
@@ -667,8 +666,7 @@ public class GameplayManager : MonoBehaviour {
             // Add to the player's exp gauge
             if (mission.missionType != Mission.MissionType.Tutorial && mission.missionType != Mission.MissionType.Custom)
             {
-                float expGauge = md.AddExperiencePoints(Time.deltaTime);
-                playerHUDs[0].expFill.fillAmount = expGauge;
+                playerHUDs[0].expFill.fillAmount = md.AddExperiencePoints(Time.deltaTime);
                 playerHUDs[0].expLabel.text = "RESEARCH LEVEL " + md.currentLevel;
             }
         }
@@ -707,8 +705,7 @@ public class GameplayManager : MonoBehaviour {
         terrainEditor.GetComponentInChildren<Renderer>().material.color = Color.red;
         while (timer > 0 && !missionSuccess)
         {
-            int timerInt = Mathf.CeilToInt(timer);
-            objectiveDisplay.text = "RETURN TO THE ZONE IN " + timerInt.ToString();
+            objectiveDisplay.text = "RETURN TO THE ZONE IN " + Mathf.CeilToInt(timer).ToString();
             timer -= Time.deltaTime;
             yield return null;
         }
@@ -1001,8 +998,7 @@ public class GameplayManager : MonoBehaviour {
         // targetScore.
         if (MissionManager.Instance.IsBonusMission())
         {
-            int bonus = mission.bonusScores[MissionManager.Instance.bonusMissionTier];
-            progressFill.fillAmount = (float)currentScore / bonus;
+            progressFill.fillAmount = (float)currentScore / mission.bonusScores[MissionManager.Instance.bonusMissionTier];
         }
         else
         {
@@ -1023,8 +1019,7 @@ public class GameplayManager : MonoBehaviour {
             int earnedTokens = currentScore / mission.tokenRatio;
             tokenRewardDisplay.text = earnedTokens.ToString();
 
-            float tokenFill = (float)(currentScore % mission.tokenRatio) / mission.tokenRatio;
-            tokenProgressFill.fillAmount = tokenFill;
+            tokenProgressFill.fillAmount = (float)(currentScore % mission.tokenRatio) / mission.tokenRatio;
         }
     }
 
